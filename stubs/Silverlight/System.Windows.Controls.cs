@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Reflection;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using System.Xml.Linq;
 
 namespace System.Windows.Controls
@@ -105,7 +106,7 @@ namespace System.Windows.Controls
     public sealed class Image : FrameworkElement
     {
         public static readonly DependencyProperty SourceProperty =
-            DependencyProperty.Register("Source", typeof(ImageSource), typeof(Image), new PropertyMetadata(default(ImageSource)));
+            DependencyProperty.Register("Source", typeof(ImageSource), typeof(Image), new PropertyMetadata(OnSourcePropertyChanged));
 
         public ImageSource Source
         {
@@ -116,5 +117,37 @@ namespace System.Windows.Controls
         public Stretch Stretch { get; set; }
 
         public event EventHandler<ExceptionRoutedEventArgs> ImageFailed;
+
+        private static void OnSourcePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            Image image = (Image)d;
+            BitmapImage bitmap = e.NewValue as BitmapImage;
+            if (bitmap != null)
+            {
+                // Silverlight downloads asynchronously: the load runs when the dispatcher gets to it.
+                image.Dispatcher.BeginInvoke(() => image.Load(bitmap));
+            }
+        }
+
+        private void Load(BitmapImage bitmap)
+        {
+            try
+            {
+                bitmap.Decode();
+            }
+            catch (Exception ex)
+            {
+                if (ImageFailed != null)
+                {
+                    ImageFailed(this, new ExceptionRoutedEventArgs(ex));
+                }
+                return;
+            }
+
+            // Stretch None in a Canvas: the image takes its natural size.
+            ActualWidth = bitmap.PixelWidth;
+            ActualHeight = bitmap.PixelHeight;
+            bitmap.OnDownloadProgress(100);
+        }
     }
 }

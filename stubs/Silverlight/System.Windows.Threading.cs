@@ -20,5 +20,15 @@ namespace System.Windows.Threading
             _pending.Enqueue(a);
         }
 
+        /// <summary>
+        /// Plays the plug-in's message loop: runs the queued actions in order, those queued meanwhile included, until none is left.
+        /// </summary>
+        public static void RunPending()
+        {
+            while (UIDispatcher._pending.Count > 0)
+            {
+                UIDispatcher._pending.Dequeue()();
+            }
+        }
     }
 }
