@@ -132,7 +132,7 @@ namespace Codename.Controls
             if (distortImage.IsImageLoaded)
             {
                 distortImage.RemoveTransform();
-                distortImage.CreatTransform();
+                distortImage.CreateTransform();
                 distortImage.ApplyTransform();
             }
         }
@@ -186,7 +186,7 @@ namespace Codename.Controls
                     }
 
                     IsImageLoaded = true;
-                    this.CreatTransform();
+                    this.CreateTransform();
                     if (ImageLoaded != null)
                     {
                         ImageLoaded(this, new EventArgs());
@@ -270,12 +270,12 @@ namespace Codename.Controls
         #endregion
 
 
-        #region Fuction
+        #region Functions
 
         /// <summary>
         /// Create transform matrix.
         /// </summary>
-        private void CreatTransform()
+        private void CreateTransform()
         {
             if (!IsImageLoaded)
             {
