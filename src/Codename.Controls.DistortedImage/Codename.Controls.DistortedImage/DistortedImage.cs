@@ -368,26 +368,26 @@ namespace Codename.Controls
             Point[,] originalPoints = Points.OriginalPoint;
             Point[,] points = Points.Point;
 
-            double dBottomX = quadrilateral.BottomLeftPoint.X - quadrilateral.TopLeftPoint.X;
-            double dBottomY = quadrilateral.BottomLeftPoint.Y - quadrilateral.TopLeftPoint.Y;
-            double dTopX = quadrilateral.BottomRightPoint.X - quadrilateral.TopRightPoint.X;
-            double dTopY = quadrilateral.BottomRightPoint.Y - quadrilateral.TopRightPoint.Y;
+            double dLeftX = quadrilateral.BottomLeftPoint.X - quadrilateral.TopLeftPoint.X;
+            double dLeftY = quadrilateral.BottomLeftPoint.Y - quadrilateral.TopLeftPoint.Y;
+            double dRightX = quadrilateral.BottomRightPoint.X - quadrilateral.TopRightPoint.X;
+            double dRightY = quadrilateral.BottomRightPoint.Y - quadrilateral.TopRightPoint.Y;
 
-            double c, e, d1, d2, d3, d4;
+            double xRatio, yRatio, leftX, leftY, acrossX, acrossY;
             for (int i = 0; i < (precision.HorizontalPrecision + 1); i++)
             {
                 for (int j = 0; j < (precision.VerticalPrecision + 1); j++)
                 {
-                    c = originalPoints[i, j].X / OriginalImageWidth;
-                    e = originalPoints[i, j].Y / OriginalImageHeight;
+                    xRatio = originalPoints[i, j].X / OriginalImageWidth;
+                    yRatio = originalPoints[i, j].Y / OriginalImageHeight;
 
-                    d1 = quadrilateral.TopLeftPoint.X + e * dBottomX;
-                    d2 = quadrilateral.TopLeftPoint.Y + e * dBottomY;
-                    d3 = quadrilateral.TopRightPoint.X + e * dTopX - d1;
-                    d4 = quadrilateral.TopRightPoint.Y + e * dTopY - d2;
+                    leftX = quadrilateral.TopLeftPoint.X + yRatio * dLeftX;
+                    leftY = quadrilateral.TopLeftPoint.Y + yRatio * dLeftY;
+                    acrossX = quadrilateral.TopRightPoint.X + yRatio * dRightX - leftX;
+                    acrossY = quadrilateral.TopRightPoint.Y + yRatio * dRightY - leftY;
 
-                    points[i, j].X = d1 + c * d3;
-                    points[i, j].Y = d2 + c * d4;
+                    points[i, j].X = leftX + xRatio * acrossX;
+                    points[i, j].Y = leftY + xRatio * acrossY;
                 }
             }
 
